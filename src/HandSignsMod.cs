@@ -4,6 +4,8 @@ using Il2CppSLZ.Marrow;
 using MelonLoader;
 using UnityEngine;
 
+[assembly: MelonInfo(typeof(WigglesHandSigns.HandSignsMod), "Hand Signs", "1.0.0", "Wiggles")]
+
 namespace WigglesHandSigns
 {
     public enum ShowWhen { Fist, GripOnly, Always }
