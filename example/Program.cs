@@ -1,5 +1,4 @@
-// The start: a console host that plays the loader's and the game's part for the mod, from typed
-// lines (see README.md).
+// The start: a console host playing the loader's and the game's part, from typed lines (README.md).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -12,10 +11,7 @@ using UnityEngine;
 CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 
 // Index 0 is the left hand, 1 the right, as the mod's HandOf reads them.
-string[] sides = { "left", "right" };
-Hand[] hands = { new Hand(), new Hand() };
-hands[0].Controller = new BaseController();
-hands[1].Controller = new BaseController();
+Hand[] hands = { new Hand { Controller = new BaseController() }, new Hand { Controller = new BaseController() } };
 BoneLib.Player.LeftHand = hands[0];
 BoneLib.Player.RightHand = hands[1];
 
@@ -41,7 +37,7 @@ while ((line = Console.ReadLine()) != null)
     {
         if (words[0] == "menu")
         {
-            Element e = page.Elements.First(x => x.Name == string.Join(" ", words.Skip(1)));
+            Element e = page.Elements.First(x => x.Name == line.Substring(5));
             e.Press();
             Show(e);
         }
@@ -51,7 +47,7 @@ while ((line = Console.ReadLine()) != null)
         }
         else
         {
-            Hand hand = hands[Array.IndexOf(sides, words[0])];
+            Hand hand = hands[Array.IndexOf(new[] { "left", "right" }, words[0])];
 
             foreach (string pair in words.Skip(1))
             {

@@ -28,27 +28,25 @@ namespace BoneLib.BoneMenu
 
     public class Page : Element
     {
-        public static readonly Page Root = new Page { Name = "Root" };
+        public static readonly Page Root = new Page();
 
         public readonly List<Element> Elements = new List<Element>();
 
         public Page CreatePage(string name, Color color, int maxElements, bool createLink)
         {
-            Page page = new Page { Name = name };
-            Elements.Add(page);
-            return page;
+            return Add(new Page { Name = name });
         }
 
         public void CreateBool(string name, Color color, bool value, Action<bool> callback)
         {
-            Element e = Add(name, value);
+            Element e = Add(new Element { Name = name, Value = value });
             e.Press = delegate () { e.Value = !(bool)e.Value; callback((bool)e.Value); };
         }
 
         // A press steps to the next value of the enum's type, wrapping to the first.
         public void CreateEnum(string name, Color color, Enum value, Action<Enum> callback)
         {
-            Element e = Add(name, value);
+            Element e = Add(new Element { Name = name, Value = value });
             e.Press = delegate ()
             {
                 Array all = Enum.GetValues(value.GetType());
@@ -59,12 +57,11 @@ namespace BoneLib.BoneMenu
 
         public void CreateFunction(string name, Color color, Action callback)
         {
-            Add(name, null).Press = callback;
+            Add(new Element { Name = name, Press = callback });
         }
 
-        private Element Add(string name, object value)
+        private T Add<T>(T e) where T : Element
         {
-            Element e = new Element { Name = name, Value = value };
             Elements.Add(e);
             return e;
         }

@@ -7,7 +7,7 @@ namespace Il2CppSLZ.Marrow
         public float Grip, Trigger;
         public bool AButton, BButton, ThumbStick;
 
-        // Finger curls after the game's processing, 1 curled and 0 straight.
+        // 1 curled, 0 straight
         public float _processedThumb, _processedIndex, _processedMiddle, _processedRing, _processedPinky;
 
         public float GetGripForce() { return Grip; }
@@ -21,7 +21,7 @@ namespace Il2CppSLZ.Marrow
     {
         public BaseController Controller;
 
-        // True while the host says the hand holds something.
+        // while the host says the hand holds something
         public bool Holding;
 
         public bool HasAttachedObject() { return Holding; }

@@ -1,10 +1,9 @@
 // Stand-in for the MelonLoader mod loader: the mod's base class, the attribute it is found by, and
-// preferences kept in UserData/MelonPreferences.cfg under the working folder, as "[Category]" lines
-// followed by "Identifier = value" lines.
+// preferences in UserData/MelonPreferences.cfg: "[Category]", then "Identifier = value" lines.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Saved = System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, string>>;
+using System.Linq;
 
 namespace MelonLoader
 {
@@ -37,48 +36,36 @@ namespace MelonLoader
             return new MelonPreferences_Category { Identifier = identifier };
         }
 
-        internal static Saved Read()
+        // "Category.Identifier" -> value, as the file holds them
+        internal static Dictionary<string, string> Read()
         {
-            Saved all = new Saved();
-            Dictionary<string, string> category = null;
+            Dictionary<string, string> all = new Dictionary<string, string>();
+            string category = "";
 
-            foreach (string raw in File.Exists(FilePath) ? File.ReadAllLines(FilePath) : new string[0])
+            foreach (string line in File.Exists(FilePath) ? File.ReadAllLines(FilePath) : new string[0])
             {
-                string line = raw.Trim();
-                int eq = line.IndexOf('=');
+                string[] pair = line.Split('=', 2);
 
-                if (line.StartsWith("[") && line.EndsWith("]"))
+                if (line.StartsWith("["))
                 {
-                    all[line.Trim('[', ']')] = category = new Dictionary<string, string>();
+                    category = line.Trim('[', ']', ' ');
                 }
-                else if (category != null && eq > 0)
+                else if (pair.Length == 2)
                 {
-                    category[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).Trim();
+                    all[category + "." + pair[0].Trim()] = pair[1].Trim();
                 }
             }
 
             return all;
         }
 
-        internal static void Write(string category, string identifier, string value)
+        internal static void Write(string key, string value)
         {
-            Saved all = Read();
-            all.TryAdd(category, new Dictionary<string, string>());
-            all[category][identifier] = value;
-            List<string> lines = new List<string>();
-
-            foreach (KeyValuePair<string, Dictionary<string, string>> c in all)
-            {
-                lines.Add("[" + c.Key + "]");
-
-                foreach (KeyValuePair<string, string> e in c.Value)
-                {
-                    lines.Add(e.Key + " = " + e.Value);
-                }
-            }
-
+            Dictionary<string, string> all = Read();
+            all[key] = value;
             Directory.CreateDirectory("UserData");
-            File.WriteAllLines(FilePath, lines);
+            File.WriteAllLines(FilePath, all.GroupBy(p => p.Key.Split('.')[0]).SelectMany(
+                c => c.Select(p => p.Key.Split('.')[1] + " = " + p.Value).Prepend("[" + c.Key + "]")));
         }
     }
 
@@ -89,23 +76,23 @@ namespace MelonLoader
         // Takes the value saved in the file where there is one, else the default.
         public MelonPreferences_Entry<T> CreateEntry<T>(string identifier, T defaultValue, string displayName)
         {
-            string saved = null;
-            MelonPreferences.Read().GetValueOrDefault(Identifier)?.TryGetValue(identifier, out saved);
-            T value = saved == null ? defaultValue : (T)Convert.ChangeType(saved, typeof(T));
-            return new MelonPreferences_Entry<T> { _category = Identifier, _identifier = identifier, _value = value };
+            MelonPreferences_Entry<T> entry = new MelonPreferences_Entry<T> { _key = Identifier + "." + identifier };
+            bool saved = MelonPreferences.Read().TryGetValue(entry._key, out string text);
+            entry._value = saved ? (T)Convert.ChangeType(text, typeof(T)) : defaultValue;
+            return entry;
         }
     }
 
     public class MelonPreferences_Entry<T>
     {
-        internal string _category, _identifier;
+        internal string _key;
         internal T _value;
 
         // Setting it writes the preferences file.
         public T Value
         {
             get { return _value; }
-            set { _value = value; MelonPreferences.Write(_category, _identifier, value.ToString()); }
+            set { _value = value; MelonPreferences.Write(_key, value.ToString()); }
         }
     }
 }

@@ -3,12 +3,7 @@ namespace UnityEngine
 {
     public struct Color
     {
-        public float r, g, b, a;
-
-        public Color(float r, float g, float b)
-        {
-            this.r = r; this.g = g; this.b = b; a = 1f;
-        }
+        public Color(float r, float g, float b) { }
 
         public static Color white { get { return new Color(1f, 1f, 1f); } }
         public static Color cyan { get { return new Color(0f, 1f, 1f); } }
