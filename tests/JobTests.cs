@@ -14,7 +14,8 @@ public class JobTests
     private const string Rock = "1 0 1 1 0", Peace = "1 0 0 1 1", Middle = "1 1 0 1 1", CallMe = "0 1 1 1 0";
 
     // Curls for grip 1 and trigger 1 with no sign shown.
-    private const string Fist = "1 1 1 1 1", Grip = "right grip=1 trigger=1\n", Prefs = "UserData/MelonPreferences.cfg";
+    private const string Fist = "1 1 1 1 1", Grip = "right grip=1 trigger=1\n";
+    private const string Prefs = "UserData/MelonPreferences.cfg";
 
     // A sign that a tap clears in update still shows in that frame: fixed update wrote it first.
     private const string Tap = "right stick=1\nright stick=0\n";
