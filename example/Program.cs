@@ -51,7 +51,8 @@ while ((line = Console.ReadLine()) != null)
 
             foreach (string pair in words.Skip(1))
             {
-                Set(hand, pair.Split('=')[0], float.Parse(pair.Split('=')[1]));
+                string[] kv = pair.Split('=');
+                Set(hand, kv[0], float.Parse(kv[1]));
             }
         }
     }
