@@ -22,7 +22,7 @@ namespace WigglesHandSigns
         /// Index 0 is the left hand, 1 the right, as set by HandOf.
         /// </summary>
         private static readonly Sign[] _sign = new Sign[2];
-        private static readonly bool[] _was = new bool[2];
+        private static readonly bool[] _wasDown = new bool[2];
 
         private static MelonPreferences_Entry<bool> _on;
         private static MelonPreferences_Entry<string> _button;
@@ -152,7 +152,7 @@ namespace WigglesHandSigns
 
                     // Press edge only; unscaledTime keeps the hold timing independent of game time
                     // scale.
-                    if (down && !_was[i])
+                    if (down && !_wasDown[i])
                     {
                         _downAt[i] = Time.unscaledTime;
                         _heldOff[i] = false;
@@ -166,7 +166,7 @@ namespace WigglesHandSigns
                         _heldOff[i] = true;
                     }
 
-                    if (!down && _was[i] && !_heldOff[i] && !hand.HasAttachedObject())
+                    if (!down && _wasDown[i] && !_heldOff[i] && !hand.HasAttachedObject())
                     {
                         // Cycles on release, not on press, so a long hold can clear without first
                         // advancing; 4 wraps to 0, e.g. CallMe (4) + 1 = 5 % 5 = None. The modulus
@@ -176,7 +176,7 @@ namespace WigglesHandSigns
 
                     // Stored after all three checks so each edge test compares against the
                     // previous frame.
-                    _was[i] = down;
+                    _wasDown[i] = down;
                 }
             }
             catch
